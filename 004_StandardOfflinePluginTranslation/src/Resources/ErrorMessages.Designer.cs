@@ -419,7 +419,7 @@ namespace StandardOfflinePlugin.Translations.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No translations files for language {2} found..
+        ///   Looks up a localized string similar to No translations files for language {0} found..
         /// </summary>
         public static string NoTranslationsFoundForLanguage {
             get {
