@@ -559,7 +559,7 @@ namespace StandardOfflinePlugin.Search
                     case "article_totalpower":
                     case "article_power":
                         // filter article total power
-                        articles = filter.ByArticleData("article_power", selectedSearchValues, articles, a => a.Power.ToString(CultureInfo.CurrentCulture));
+                        articles = filter.ByArticleData(searchValue, selectedSearchValues, articles, a => a.Power.ToString(CultureInfo.CurrentCulture));
                         break;
                     case "group1_name":
                         // filter by group element data
