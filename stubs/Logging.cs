@@ -63,7 +63,7 @@ namespace Dial.Infrastructure.Logging.Impl
             private void Write(LogLevel level, string message, Exception exception)
             {
                 var line = string.Join("\t", DateTime.Now.ToString("o"), level.ToString().ToUpperInvariant(), _typeName,
-                    message ?? exception?.Message, exception?.ToString().Replace(Environment.NewLine, " | "));
+                    message ?? exception?.Message, exception?.ToString()).Replace("\r", "").Replace("\n", " | ");
                 lock (FileLock)
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_filePath)));
