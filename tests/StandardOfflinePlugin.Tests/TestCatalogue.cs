@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Text;
 using Microsoft.Data.Sqlite;
+using Newtonsoft.Json;
 
 namespace StandardOfflinePlugin.Tests
 {
@@ -28,6 +30,26 @@ namespace StandardOfflinePlugin.Tests
                 }
             }
             return folder;
+        }
+
+        /// <summary>Stores the time stamp and the label's texts in the folder's Catalogue.dxb.</summary>
+        public static void AddInfo(string folder, DateTime timeStamp, params (int LangID, string Content)[] labels)
+        {
+            using (var connection = new SqliteConnection("Data Source=" + Path.Combine(folder, "Catalogue.dxb") + ";Pooling=False"))
+            {
+                connection.Open();
+                Execute(connection, "INSERT INTO Status VALUES ('DBTimestamp', $a)", timeStamp.Ticks.ToString());
+                foreach (var label in labels)
+                    Execute(connection, "INSERT INTO Label VALUES ($a, $b)", label.LangID, label.Content);
+            }
+        }
+
+        /// <summary>Writes SearchTable(lcid).zip holding the articles as articles.json.</summary>
+        public static void AddSearchTable(string folder, int lcid, params Dial.PlugInComponents.Model.Article[] articles)
+        {
+            using (var zip = ZipFile.Open(Path.Combine(folder, "SearchTable(" + lcid + ").zip"), ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry("articles.json").Open()))
+                writer.Write(JsonConvert.SerializeObject(articles));
         }
 
         public static void Execute(SqliteConnection connection, string sql, params object[] values)

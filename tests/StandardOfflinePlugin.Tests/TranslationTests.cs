@@ -3,11 +3,9 @@ using StandardOfflinePlugin.Translations.Repository;
 using StandardOfflinePlugin.Translations.Resources;
 using Xunit;
 
-// ResourceRepository and ControllerLocator hold process-wide state.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace StandardOfflinePlugin.Tests
 {
+    /// <summary>One class, so one collection: ResourceRepository holds process-wide state.</summary>
     public class TranslationTests
     {
         [Fact]

@@ -21,7 +21,7 @@ namespace StandardOfflinePlugin.Impl.Validation
 
             // This relative path is resolved against the process working directory, not the
             // assembly location.
-            var localPath = @"...\...\...\Resources\SearchProfile.stp";
+            var localPath = @"..\..\..\Resources\SearchProfile.stp";
 
             // An empty path means the server folder held no matching file. A missing folder
             // already throws in Directory.GetFiles.
