@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Dial.PlugInComponents.Model
 {
@@ -12,7 +13,7 @@ namespace Dial.PlugInComponents.Model
         public string Name { get; set; }
         public string Number { get; set; }
         public string EanNumber { get; set; }
-        public string MountingType { get; set; }
+        public string MountingType => MountingTypes.FirstOrDefault()?.MountingType;
         public string LightSourceName { get; set; }
         public string ProductTypeName { get; set; }
         public string IkRating { get; set; }

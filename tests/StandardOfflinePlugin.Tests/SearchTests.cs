@@ -9,10 +9,11 @@ namespace StandardOfflinePlugin.Tests
 {
     public class SearchTests
     {
-        private static Article NewArticle(int nodeId, string name, int nrLamps, double power, string lamp, string group1, int sortNo, params int[] regions)
+        private static Article NewArticle(int nodeId, string name, int nrLamps, double power, string lamp, string mountingType, string group1, int sortNo, params int[] regions)
         {
             var article = new Article { NodeId = nodeId, Name = name, NrLamps = nrLamps, Power = power };
             article.Lamps.Add(new Lamp { Name = lamp });
+            article.MountingTypes.Add(new ArticleMountingType { MountingType = mountingType });
             article.Equipments.Add(new Equipment { NrLamps = nrLamps, NrLampsAndPower = Tuple.Create(nrLamps, power) });
             article.Regions.AddRange(regions.Select(r => new Region { NodeId = r, Name = "Region " + r }));
             if (group1 != null)
@@ -26,10 +27,10 @@ namespace StandardOfflinePlugin.Tests
 
         private static List<Article> Articles() => new List<Article>
         {
-            NewArticle(1, "Gamma", 10, 40, "LED", "Shop", 1, 7, 8),
-            NewArticle(2, "Alpha", 9, 20, "T5", "Office", 2, 8),
-            NewArticle(3, "Beta", 2, 40, "LED", "Office", 2),
-            NewArticle(4, "Delta", 10, 60, "T5", null, 0, 9),
+            NewArticle(1, "Gamma", 10, 40, "LED", "mt-1", "Shop", 1, 7, 8),
+            NewArticle(2, "Alpha", 9, 20, "T5", "mt-2", "Office", 2, 8),
+            NewArticle(3, "Beta", 2, 40, "LED", "mt-1", "Office", 2),
+            NewArticle(4, "Delta", 10, 60, "T5", "mt-2", null, 0, 9),
         };
 
         [Fact]
@@ -71,6 +72,7 @@ namespace StandardOfflinePlugin.Tests
             Assert.Equal(new[] { 1, 2, 3, 4 }, Filter("Article_Name", "*"));
             Assert.Equal(new[] { 3 }, Filter("Lamp_Name", "LED", "Group1_Name", "Office"));
             Assert.Equal(new[] { 4 }, Filter("Article_TotalPower", "60"));
+            Assert.Equal(new[] { 1, 3 }, Filter("Article_MountingType", "mt-1"));
         }
 
         [Fact]
