@@ -68,22 +68,20 @@ namespace StandardOfflinePlugin.Search
 
                     if (criterion.ToLower().Equals("group1_name"))
                     {
-                        // This reassigns articles itself, not a copy. Every criterion handled
-                        // after group1_name in the same call only sees articles that contain a
-                        // Group1 entry, which can leave later lists holding just the wildcard.
-                        articles = articles.Where(x => x.Groups.ContainsKey("Group1")).ToList();
+                        // Only articles that contain a Group1 entry give values; the other
+                        // criteria still see all articles.
+                        List<Article> groupArticles = articles.Where(x => x.Groups.ContainsKey("Group1")).ToList();
                         // Elements are ordered by SortNo and then Name before Distinct. The list
                         // keeps that catalogue order and does not go through the numeric or string
                         // sort used for the other criteria.
-                        values = articles.SelectMany(a => a.Groups["Group1"].Elements.Select(e => e.Value)).OrderBy(e => e.SortNo).ThenBy(e => e.Name).Select(e => e.Name).Distinct().ToList();
+                        values = groupArticles.SelectMany(a => a.Groups["Group1"].Elements.Select(e => e.Value)).OrderBy(e => e.SortNo).ThenBy(e => e.Name).Select(e => e.Name).Distinct().ToList();
                         values.Insert(0, "*");
                     }
                     else if (criterion.ToLower().Equals("group2_name"))
                     {
-                        // Same as the group1 branch: articles without a Group2 entry are dropped
-                        // for all criteria processed after this one.
-                        articles = articles.Where(x => x.Groups.ContainsKey("Group2")).ToList();
-                        values = articles.SelectMany(a => a.Groups["Group2"].Elements.Select(e => e.Value)).OrderBy(e => e.SortNo).ThenBy(e => e.Name).Select(e => e.Name).Distinct().ToList();
+                        // Same as the group1 branch: articles without a Group2 entry give no values.
+                        List<Article> groupArticles = articles.Where(x => x.Groups.ContainsKey("Group2")).ToList();
+                        values = groupArticles.SelectMany(a => a.Groups["Group2"].Elements.Select(e => e.Value)).OrderBy(e => e.SortNo).ThenBy(e => e.Name).Select(e => e.Name).Distinct().ToList();
                         values.Insert(0, "*");
                     }
                     else
@@ -290,9 +288,7 @@ namespace StandardOfflinePlugin.Search
                                     break;
                                 default:
                                     // Unknown criteria throw on the first article, which aborts
-                                    // the whole call. If the article list is empty, for example
-                                    // after a group filter removed everything, the loop body never
-                                    // runs and no exception is raised.
+                                    // the whole call.
                                     ThrowSearchCriterionNotImplemented(criterion);
                                     break;
                             }
@@ -490,7 +486,7 @@ namespace StandardOfflinePlugin.Search
                         break;
                     case "article_dclightdistribution":
                         // filter article light distribution
-                        articles = filter.ByArticleData("article_dclightdistribution", selectedSearchValues, articles, a => a.DCLightDistribution.First().Value);
+                        articles = filter.ByArticleData("article_dclightdistribution", selectedSearchValues, articles, a => a.DCLightDistribution.FirstOrDefault()?.Value);
                         break;
                     case "article_dcmountingtype":
                         // filter article mounting type
@@ -663,15 +659,15 @@ namespace StandardOfflinePlugin.Search
                         break;
                     case "equipment_nrlampsandpower":
                         // filter by nr lamps and power
-                        articles = filter.ByEquipmentData("equipment_nrlampsandpower", selectedSearchValues, articles, e => e.NrLampsAndPower.Item1.ToString(CultureInfo.CurrentCulture));
+                        articles = filter.ByEquipmentData("equipment_nrlampsandpower", selectedSearchValues, articles, e => e.NrLampsAndPower?.Item1.ToString(CultureInfo.CurrentCulture));
                         break;
                     case "equipment_nrlampsandnameandpower":
                         // filter by nr lamps and name and power
-                        articles = filter.ByEquipmentData("equipment_nrlampsandnameandpower", selectedSearchValues, articles, e => e.NrLampsAndNameAndPower.Item1.ToString(CultureInfo.CurrentCulture));
+                        articles = filter.ByEquipmentData("equipment_nrlampsandnameandpower", selectedSearchValues, articles, e => e.NrLampsAndNameAndPower?.Item1.ToString(CultureInfo.CurrentCulture));
                         break;
                     case "article_dcmountingplace":
                         // filter by mounting place
-                        articles = filter.ByArticleData("article_dcmountingplace", selectedSearchValues, articles, a => a.DCMountingPlace.First().Value.ToString(CultureInfo.CurrentCulture));
+                        articles = filter.ByArticleData("article_dcmountingplace", selectedSearchValues, articles, a => a.DCMountingPlace.FirstOrDefault()?.Value.ToString(CultureInfo.CurrentCulture));
                         break;
                     case "luminairecase_dimensionsinmeter":
                         // filter by dimensions in meter

@@ -73,6 +73,9 @@ namespace StandardOfflinePlugin.Tests
             Assert.Equal(new[] { 3 }, Filter("Lamp_Name", "LED", "Group1_Name", "Office"));
             Assert.Equal(new[] { 4 }, Filter("Article_TotalPower", "60"));
             Assert.Equal(new[] { 1, 3 }, Filter("Article_MountingType", "mt-1"));
+            Assert.Empty(Filter("Article_DCLightDistribution", "wide"));
+            Assert.Empty(Filter("Article_DCMountingPlace", "ceiling"));
+            Assert.Empty(Filter("Equipment_NrLampsAndNameAndPower", "10"));
         }
 
         [Fact]
