@@ -86,6 +86,26 @@ namespace StandardOfflinePlugin.Tests
         }
 
         [Fact]
+        public void LoggingControllerStillLogsWhenItsFolderCannotBeMade()
+        {
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Northwind Lighting");
+            var aside = folder + " " + Guid.NewGuid();
+            if (Directory.Exists(folder))
+                Directory.Move(folder, aside);
+            File.WriteAllText(folder, "a file where the log folder belongs");
+            try
+            {
+                new LoggingController().Factory.CreateForType<ConfigurationTests>().Warn("no log folder");
+            }
+            finally
+            {
+                File.Delete(folder);
+                if (Directory.Exists(aside))
+                    Directory.Move(aside, folder);
+            }
+        }
+
+        [Fact]
         public void TextValidatorDetectsTextTypesAndWrapsTextInHtml()
         {
             Configure(c => c.DefaultFont = "DejaVu Sans");

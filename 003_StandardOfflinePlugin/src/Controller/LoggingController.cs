@@ -15,7 +15,8 @@ namespace StandardOfflinePlugin.Controller
         /// </summary>
         public LoggingController()
         {
-            // If any step throws, Factory is left null. Later CreateForType calls go through it.
+            // If any step throws, the log goes to the temp folder instead, so Factory is never null.
+            // Later CreateForType calls go through it.
             try
             {
                 string logDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal),
@@ -31,6 +32,7 @@ namespace StandardOfflinePlugin.Controller
             {
                 // Do not log nor show an error message, since this would recursively use this
                 // LoggingController.
+                Factory = new LogLevelFilterFactory(new SimpleTextLoggerFactory(Path.Combine(Path.GetTempPath(), "StandardOfflineCatalogue.txt")), LogLevel.Debug);
             }
         }
     }

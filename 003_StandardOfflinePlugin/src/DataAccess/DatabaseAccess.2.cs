@@ -71,8 +71,8 @@ namespace StandardOfflinePlugin.DataAccess
       {
          try
          {
-            // The connection is opened only to read the timestamp and is closed again. The
-            // returned instance is left closed.
+            // The connection is opened only to read the timestamp and is closed again, also when
+            // reading fails. The returned instance is left closed.
             var dba = new Structure.DBA(dbFilePath);
             dba.UseCatalogueCache = true;
             // Cache limits are counts of entries under the Size strategy: 100 articles and 1000
@@ -82,8 +82,14 @@ namespace StandardOfflinePlugin.DataAccess
             dba.ItemCacheLimit = 1000;
             dba.ItemCacheStrategy = Structure.DBA.CacheStrategy.Size;
             dba.OpenDBConnection();
-            this.DatabaseTimeStamp = dba.GetDatabaseStatus("DBTimestamp", false);
-            dba.CloseDBConnection();
+            try
+            {
+               this.DatabaseTimeStamp = dba.GetDatabaseStatus("DBTimestamp", false);
+            }
+            finally
+            {
+               dba.CloseDBConnection();
+            }
             return dba;
          }
          catch (System.Exception ex)

@@ -32,11 +32,14 @@ namespace StandardOfflinePlugin.DataAccess
          // file name from it.
          var dba = new Structure.DBA(database.DatabasePath +"\\"+ _databaseFileName);
          dba.OpenDBConnection();
-         var dbInfo = GetInfoFromDatabase(database, dba);
-         dba.CloseDBConnection();
-
-         return dbInfo;
-
+         try
+         {
+            return GetInfoFromDatabase(database, dba);
+         }
+         finally
+         {
+            dba.CloseDBConnection();
+         }
       }
 
       /// <summary>
@@ -159,10 +162,10 @@ namespace StandardOfflinePlugin.DataAccess
          }
          else
          {
-            // Single-database mode uses only the first registry entry. With no entries,
-            // GetDatabaseInfo receives null and fails on database.Label.
-            RegistryDatabaseInfos = new List<Dial.PlugInComponents.RegistryManager.RegistryDatabaseInfo>() { info.Databases.FirstOrDefault() };
-            databaseInfos = new List<DatabaseInfo>() { GetDatabaseInfo(info.Databases.FirstOrDefault()) };
+            // Single-database mode uses only the first registry entry. With no entries, both
+            // lists stay empty, as in the branch above.
+            RegistryDatabaseInfos = info.Databases.Take(1).ToList();
+            databaseInfos = RegistryDatabaseInfos.Select(GetDatabaseInfo).ToList();
          }
 
          return databaseInfos;

@@ -86,12 +86,14 @@ namespace StandardOfflinePlugin.Impl.Validation
 
         private static string ToMd5(string value)
         {
-            var md5 = new MD5CryptoServiceProvider();
-            // The text is re-encoded with the system ANSI code page before hashing. Both sides go
-            // through the same steps, so they stay comparable on one machine.
-            var byteData = Encoding.Default.GetBytes(value);
-            var hash = md5.ComputeHash(byteData);
-            return BitConverter.ToString(hash).Replace("-", "").ToLower();
+            using (var md5 = new MD5CryptoServiceProvider())
+            {
+                // The text is re-encoded with the system ANSI code page before hashing. Both sides go
+                // through the same steps, so they stay comparable on one machine.
+                var byteData = Encoding.Default.GetBytes(value);
+                var hash = md5.ComputeHash(byteData);
+                return BitConverter.ToString(hash).Replace("-", "").ToLower();
+            }
         }
     }
 }
