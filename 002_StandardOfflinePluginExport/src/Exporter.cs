@@ -117,7 +117,7 @@ namespace StandardOfflinePlugin.Export
             {
                 if (fileNamePattern != string.Empty)
                 {
-                    fileNamePattern = string.Format(fileNamePattern + "_" + patternElement);
+                    fileNamePattern = fileNamePattern + "_" + patternElement;
                 }
                 else
                 {
@@ -266,10 +266,17 @@ namespace StandardOfflinePlugin.Export
         public void SendToDialux(int nodeId)
         {
             _dba.OpenDBConnection();
-            var article = _dba.GetLuminaireUsingFileCache(nodeId, 0);
-            // The connection is closed before the photometry check, so the check works only on the
-            // already loaded article.
-            _dba.CloseDBConnection();
+            Structure.Article article;
+            try
+            {
+                article = _dba.GetLuminaireUsingFileCache(nodeId, 0);
+            }
+            finally
+            {
+                // The connection is closed before the photometry check, also when loading fails,
+                // so the check works only on the already loaded article.
+                _dba.CloseDBConnection();
+            }
             // Articles with invalid photometries are silently not sent to the project.
             if (ULDEngine.HasArticleInvalidPhotometries(article))
             {
