@@ -744,6 +744,11 @@ namespace StandardOfflinePlugin.Translations.Repository
             // stream is non-null here, so the null branch of ReadTranslationsFromFile is not
             // reached from this path.
             translations = ReadTranslationsFromFile(stream, type);
+            // The reader closes the stream it read; the fallback is closed here unless it was read.
+            if (fallback != stream)
+            {
+                fallback?.Dispose();
+            }
             return translations;
         }
 
