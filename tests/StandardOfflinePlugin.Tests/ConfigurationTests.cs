@@ -131,7 +131,7 @@ namespace StandardOfflinePlugin.Tests
             try
             {
                 // The comparison finds the project's profile from the project's bin/Debug/net48.
-                Environment.CurrentDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "003_StandardOfflinePlugin", "bin", "Debug", "net48");
+                Environment.CurrentDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "StandardOfflinePlugin", "bin", "Debug", "net48");
 
                 Assert.Throws<FileNotFoundException>(() => comparison.CompareSearchTableProfiles());
                 File.Copy(@"..\..\..\Resources\SearchProfile.stp", share + "SearchProfile.stp");
