@@ -295,7 +295,7 @@ namespace StandardOfflinePlugin.Search
                         }
 
                         // sort the values with ascending order
-                        if (values.All(x => double.TryParse(x, out double i)))
+                        if (values.All(x => double.TryParse(x, out _)))
                         {
                             // Parsing here uses the current culture, matching the
                             // ToString(CultureInfo.CurrentCulture) calls above. Under a culture
@@ -464,9 +464,9 @@ namespace StandardOfflinePlugin.Search
                 if (i > 5)
                     break;
 
-                string searchValue = selectedSearchValues.Keys.ElementAt(i);
+                string criterion = selectedSearchValues.Keys.ElementAt(i);
 
-                switch (searchValue.ToLower())
+                switch (criterion.ToLower())
                 {
                     case "article_name":
                         // filter article name data
@@ -555,7 +555,7 @@ namespace StandardOfflinePlugin.Search
                     case "article_totalpower":
                     case "article_power":
                         // filter article total power
-                        articles = filter.ByArticleData(searchValue, selectedSearchValues, articles, a => a.Power.ToString(CultureInfo.CurrentCulture));
+                        articles = filter.ByArticleData(criterion, selectedSearchValues, articles, a => a.Power.ToString(CultureInfo.CurrentCulture));
                         break;
                     case "group1_name":
                         // filter by group element data
@@ -680,7 +680,7 @@ namespace StandardOfflinePlugin.Search
                     default:
                         // An unsupported key among the first six aborts the filtering with an
                         // exception. Keys beyond the sixth are never checked.
-                        ThrowSearchCriterionNotImplemented(searchValue);
+                        ThrowSearchCriterionNotImplemented(criterion);
                         break;
                 }
             }

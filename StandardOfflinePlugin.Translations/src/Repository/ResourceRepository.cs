@@ -721,7 +721,6 @@ namespace StandardOfflinePlugin.Translations.Repository
             Stream stream = GetTranslationFile(lcid, type);
             Stream fallback = GetTranslationFile(_fallbackLcid, type);
 
-            Models.Translations translations = new Models.Translations();
             // Lookup order is the requested language, then defaultLanguage, then _fallbackLcid.
             // The first embedded resource found wins.
             if (stream == null)
@@ -743,7 +742,7 @@ namespace StandardOfflinePlugin.Translations.Repository
             }
             // stream is non-null here, so the null branch of ReadTranslationsFromFile is not
             // reached from this path.
-            translations = ReadTranslationsFromFile(stream, type);
+            Models.Translations translations = ReadTranslationsFromFile(stream, type);
             // The reader closes the stream it read; the fallback is closed here unless it was read.
             if (fallback != stream)
             {
@@ -783,7 +782,7 @@ namespace StandardOfflinePlugin.Translations.Repository
                         }
                         catch (Exception ex)
                         {
-                            _logger.Error($"{string.Format(ErrorMessages.CouldNotLoadTranslationsForLanguage, translationsType, _lcid, ex.Message)}");
+                            _logger.Error(string.Format(ErrorMessages.CouldNotLoadTranslationsForLanguage, translationsType, _lcid, ex.Message));
                             throw ex;
                         }
                     }
@@ -803,7 +802,7 @@ namespace StandardOfflinePlugin.Translations.Repository
             // "StandardOfflinePlugin.Translations.Resources.Translations.Global.1031.json". The
             // file must be an embedded resource of this assembly. A missing one yields null, not
             // an exception.
-            return Assembly.GetExecutingAssembly().GetManifestResourceStream($"StandardOfflinePlugin.Translations.Resources.Translations.{translationsType}.{lcid}.json"); ;
+            return Assembly.GetExecutingAssembly().GetManifestResourceStream($"StandardOfflinePlugin.Translations.Resources.Translations.{translationsType}.{lcid}.json");
         }
         #endregion
 
@@ -853,10 +852,9 @@ namespace StandardOfflinePlugin.Translations.Repository
         /// <returns></returns>
         public static string GetLanguageDependendFontName(Dictionary<int, string> fonts, string defaultFont)
         {
-            string font = string.Empty;
             // This is keyed by _lcid, the requested UI language, even when a fallback table was
             // loaded. fonts must not be null. Before LoadTranslations the key is 0.
-            if(!fonts.TryGetValue(_lcid, out font))
+            if(!fonts.TryGetValue(_lcid, out string font))
             {
                 font = defaultFont;
             }
@@ -869,7 +867,6 @@ namespace StandardOfflinePlugin.Translations.Repository
             {
                 try
                 {
-                    string ret = string.Empty;
                     // Same naming scheme as the JSON tables, e.g. ...ManufText.1031.rtf. The file
                     // is read again on every access; nothing is cached.
                     Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream($"StandardOfflinePlugin.Translations.Resources.Translations.ManufText.{_lcid}.rtf");
@@ -883,9 +880,8 @@ namespace StandardOfflinePlugin.Translations.Repository
                     
                     using (StreamReader streamReader = new StreamReader(stream))
                     {
-                        ret = streamReader.ReadToEnd();
+                        return streamReader.ReadToEnd();
                     }
-                    return ret;
                 }
                 catch (Exception)
                 {

@@ -58,27 +58,26 @@ namespace StandardOfflinePlugin.DataAccess
 
          DatabaseInfo dbInfo = new DatabaseInfo();
 
-         DatabaseLabel label = new DatabaseLabel();
          // A missing label is replaced by one built from the registry label under language id 0,
          // so the next lookup finds an entry.
-         if (!TryGetDatabaseLabel(dba, out label))
+         if (!TryGetDatabaseLabel(dba, out DatabaseLabel label))
          {
             _logger.Warn(Translations.Resources.ErrorMessages.DbLabelMissing);
             label = new DatabaseLabel();
             label.LangDepInfos.Add(new LanguageDependentInformation()
             {
                LangID = 0,
-               Content = (database.Label),
+               Content = database.Label,
             });
             label.SetDisplayName(0, database.Label);
          }
 
-         var japaneseLabel = label.LangDepInfos.FirstOrDefault(l => l.LangID == 0);
-         if (japaneseLabel == null)
+         var neutralLabel = label.LangDepInfos.FirstOrDefault(l => l.LangID == 0);
+         if (neutralLabel == null)
          {
             throw new ArgumentException(string.Format(Translations.Resources.ErrorMessages.CouldNotGetDatabaseProperty, "label", "Label not existing in database"));
          }
-         dbInfo.Label = japaneseLabel.Content;
+         dbInfo.Label = neutralLabel.Content;
 
          // Removes the database file name wherever it appears in the path.
          dbInfo.FolderPath = database.DatabasePath.Replace(_databaseFileName, "");
@@ -137,7 +136,7 @@ namespace StandardOfflinePlugin.DataAccess
       public List<DatabaseInfo> GetDatabasesFromRegistry()
       {
          var registryManager = new Dial.PlugInComponents.RegistryManager.RegistryManager(ControllerLocator.ConfigurationController.Configuration.SetupGuid);
-         var info = new Dial.PlugInComponents.RegistryManager.RegistryCatalogueInfo();
+         Dial.PlugInComponents.RegistryManager.RegistryCatalogueInfo info;
          var databaseInfos = new List<DatabaseInfo>();
 
          try

@@ -33,10 +33,10 @@ namespace StandardOfflinePlugin.Impl.Validation
 
             // Both files are reduced to lowercase hex MD5 strings, so string equality stands for
             // content equality.
-            var remoteFileContent = GetFileContentAsMd5(filePathServer);
-            var localFileContent = GetFileContentAsMd5(localPath);
+            var remoteFileHash = GetFileContentAsMd5(filePathServer);
+            var localFileHash = GetFileContentAsMd5(localPath);
 
-            if (remoteFileContent != localFileContent)
+            if (remoteFileHash != localFileHash)
                 throw new SearchTableProfilesNotEqual("Die SearchTableProfile auf dem fileserver.example und im Katalog sind nicht gleich!\nBitte stelle sicher, dass das aktuelle sowohl auf dem Server liegt als auch vom Katalog genutzt wird!");
         }
 
