@@ -20,7 +20,7 @@ namespace StandardOfflinePlugin.Export
 
 		private PhotometricFolderBrowser _photometricFolderBrowser;
 
-		private string _ldcTempPath;
+		private string _lastPhotometryFolder;
 
 		private DBA _dba;
 		
@@ -67,21 +67,21 @@ namespace StandardOfflinePlugin.Export
 
 		    // The last folder chosen in this session overrides the desktop default set just above,
 		    // so this order must stay.
-		    if (!string.IsNullOrEmpty(_ldcTempPath))
+		    if (!string.IsNullOrEmpty(_lastPhotometryFolder))
 		    {
-		        _photometricFolderBrowser.InitialFolder = _ldcTempPath;
+		        _photometricFolderBrowser.InitialFolder = _lastPhotometryFolder;
 		    }
 
 		    if (_photometricFolderBrowser.ShowDialog() == DialogResult.OK)
             {
                 _photometricFolderBrowser.InitialFolder = _photometricFolderBrowser.FolderPath;
-                _ldcTempPath = _photometricFolderBrowser.FolderPath;
+                _lastPhotometryFolder = _photometricFolderBrowser.FolderPath;
 				_dba.OpenDBConnection();
-			    foreach (var articleClick in articles)
+			    foreach (var selectedArticle in articles)
 			    {
 			        try
 			        {
-			            var article = _dba.GetLuminaireUsingFileCache(articleClick.NodeId, lcid).Clone() as Structure.Article;
+			            var article = _dba.GetLuminaireUsingFileCache(selectedArticle.NodeId, lcid).Clone() as Structure.Article;
                         var articlesToExport = new List<Structure.Article>() { article };
                         // An empty pattern means no naming pattern was built, which selects the
                         // overload that takes the rotation setting.
@@ -99,7 +99,7 @@ namespace StandardOfflinePlugin.Export
 			        }
 			        catch (Exception e)
 			        {
-			            _logger.Error(e, string.Format(ErrorMessages.WhileExportingPhotometry, articleClick.Name, articleClick.NodeId));
+			            _logger.Error(e, string.Format(ErrorMessages.WhileExportingPhotometry, selectedArticle.Name, selectedArticle.NodeId));
 			        }
 			    }
 			    _dba.CloseDBConnection();
